@@ -4,20 +4,6 @@ using System.Collections;
 
 namespace Spider
 {
-	/// <summary>
-	/// 用于进度条处理
-	/// </summary>
-	public class FromToEle
-	{
-		/// <summary>
-		/// All three positions are kept as strings, not numbers.
-		/// </summary>
-		public string n;// 索引
-		public string from; // 开始索引
-		public string to; // 结束索引
-        public DelegateEle wei; // 等待事件
-	}
-	
 	// task information
 	public class TaskInformation
 	{
@@ -30,6 +16,10 @@ namespace Spider
 		public int planID;
 		public int threadNum;
 		public int searchDepth;
+		public string savePos;
+		public string dbInfo;
+		public string customizedFileName;
+		public ArrayList startUrls;
 	}
 
 	/// <summary>

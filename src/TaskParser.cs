@@ -37,9 +37,6 @@ namespace Spider
     //爬虫管理器工厂
     public class SpiderManagerFactory
     { }
-    //数据库任务管理器
-    public class SqlWorker
-    { }
     public class PageParser
     { }
     public class TimeManager
