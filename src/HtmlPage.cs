@@ -509,6 +509,7 @@ namespace Spider
 
                 System.IO.StreamReader sr = new StreamReader(sIn, Encoding.Default);
                 _sourceCode = sr.ReadToEnd();
+                sr.Close();
 
                 Parse();
             }

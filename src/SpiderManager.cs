@@ -83,6 +83,8 @@ namespace Spider
 
         private void ExecuteGlobalWork()
         {
+            _thread = new Thread[_workers.Length];
+
             for (int threadInd = 0; threadInd < _workers.Length; threadInd++)
             {
                 _workers[threadInd].waitingBegin += new WaitingEventHandler(WorkerWaiting);
@@ -98,6 +100,7 @@ namespace Spider
                     _workers[threadInd].SetThreadName("thread" + threadInd.ToString());
 
                     Thread thread = new Thread(new ThreadStart(_workers[threadInd].Run));
+                    _thread[threadInd] = thread;
 
                     thread.Name = _workers[threadInd].threadName;
 

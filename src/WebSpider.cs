@@ -140,6 +140,10 @@ namespace Spider
 
         public void Run()
         {
+            // Pages are saved relative to the current folder, so the crawl works in its save folder.
+            if (_savePos != null)
+                System.IO.Directory.SetCurrentDirectory(System.IO.Directory.CreateDirectory(_savePos).FullName);
+
             switch (_type)
             {
                 case WorkerType.nonSpiderWork:
