@@ -3,6 +3,7 @@ using Markdig.Syntax;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using MudBlazor;
+using Block = Markdig.Syntax.Block;
 
 namespace Spider.Components.Markdown;
 

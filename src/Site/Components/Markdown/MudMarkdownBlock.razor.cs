@@ -4,6 +4,7 @@ using Markdig.Syntax;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
 using MudBlazor.Extensions;
+using Block = Markdig.Syntax.Block;
 
 namespace Spider.Components.Markdown;
 
@@ -61,7 +62,7 @@ partial class MudMarkdownBlock
         break;
       case ListBlock listBlock:
         // Entries are rendered with their own default Typo, because none is passed here.
-        __builder.OpenComponent<MudList>(15);
+        __builder.OpenComponent<MudList<string>>(15);
         __builder.AddComponentParameter(16, "Class", "pa-0 ma-0");
         __builder.AddAttribute(17, "ChildContent", (RenderFragment) (__builder2 =>
         {
@@ -77,7 +78,7 @@ partial class MudMarkdownBlock
         __builder.CloseComponent();
         break;
       case ListItemBlock listItemBlock:
-        __builder.OpenComponent<MudListItem>(20);
+        __builder.OpenComponent<MudListItem<string>>(20);
         __builder.AddAttribute(21, "ChildContent", (RenderFragment) (__builder2 =>
         {
           foreach (Block block in listItemBlock)

@@ -94,10 +94,10 @@ public class DiceCalculator : ComponentBase
 				});
 				__builder3.CloseComponent();
 				__builder3.AddMarkupContent(24, "\r\n        ");
-				__builder3.OpenComponent<MudList>(25);
+				__builder3.OpenComponent<MudList<string>>(25);
 				__builder3.AddAttribute(26, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder __builder4)
 				{
-					__builder4.OpenComponent<MudListItem>(27);
+					__builder4.OpenComponent<MudListItem<string>>(27);
 					__builder4.AddAttribute(28, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder __builder5)
 					{
 						__builder5.OpenComponent<MudText>(29);
@@ -115,7 +115,7 @@ public class DiceCalculator : ComponentBase
 					});
 					__builder4.CloseComponent();
 					__builder4.AddMarkupContent(38, "\r\n            ");
-					__builder4.OpenComponent<MudListItem>(39);
+					__builder4.OpenComponent<MudListItem<string>>(39);
 					__builder4.AddAttribute(40, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder __builder5)
 					{
 						__builder5.OpenComponent<MudText>(41);
@@ -128,7 +128,7 @@ public class DiceCalculator : ComponentBase
 					});
 					__builder4.CloseComponent();
 					__builder4.AddMarkupContent(45, "\r\n            ");
-					__builder4.OpenComponent<MudListItem>(46);
+					__builder4.OpenComponent<MudListItem<string>>(46);
 					__builder4.AddAttribute(47, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder __builder5)
 					{
 						__builder5.OpenComponent<MudText>(48);
@@ -141,7 +141,7 @@ public class DiceCalculator : ComponentBase
 					});
 					__builder4.CloseComponent();
 					__builder4.AddMarkupContent(52, "\r\n            ");
-					__builder4.OpenComponent<MudListItem>(53);
+					__builder4.OpenComponent<MudListItem<string>>(53);
 					__builder4.AddAttribute(54, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder __builder5)
 					{
 						__builder5.OpenComponent<MudText>(55);
@@ -298,7 +298,7 @@ public class DiceCalculator : ComponentBase
 					// _result.Length rather than their own index.
 					for (int i = 0; i < _result.Length; i++)
 					{
-						(int, CalculationResult) arg = new (int, CalculationResult)(i + 1, _result[i]);
+						(int, CalculationResult) arg = (i + 1, _result[i]);
 
 						// The sequence numbers stay the same on every loop pass. The renderer
 						// tells the cards apart only by their position in _result.
