@@ -41,6 +41,9 @@ namespace Spider.SqlWorker
                 if (thisRow != null)
                 {
                     thisRow[targetColumn] = targetValue;
+
+                    new SqlCommandBuilder(thisAdapter);
+                    thisAdapter.Update(thisDataSet, tableName);
                 }
             }
         }
