@@ -1,0 +1,60 @@
+using System.Collections;
+using System.Linq;
+using Xunit;
+
+namespace Spider.Tests
+{
+    /// <summary>
+    /// The calls that the spider offers as a library.
+    /// </summary>
+    public class LibraryTests
+    {
+        [Fact]
+        public void AddCreatorExpandsEveryCombinationOfItsRanges()
+        {
+            var creator = new AddCreator();
+            creator.GetAddExp("http://127.0.0.1/[2]/page[1].html");
+            creator.AddAnFromToEle("1", "8", "10");
+            creator.AddAnFromToEle("2", "1", "2");
+
+            Assert.True(creator.CreateAddrList());
+            Assert.Equal(new[]
+            {
+                "http://127.0.0.1/1/page8.html", "http://127.0.0.1/1/page9.html", "http://127.0.0.1/1/page10.html",
+                "http://127.0.0.1/2/page8.html", "http://127.0.0.1/2/page9.html", "http://127.0.0.1/2/page10.html",
+            }, creator.urlList.Cast<string>());
+
+            creator.AddAnFromToEle("3", "1", "2");
+            Assert.False(creator.CreateAddrList());
+        }
+
+        [Fact]
+        public void HtmlPageWithMsHtmlReadsLinksImagesTitleAndText()
+        {
+            using (var site = new TestSite())
+            {
+                site.Add("docs/index.html", "<html><head><title>The Docs</title><script>var hidden = 1;</script></head><body>"
+                    + "<h1>Welcome</h1> <p>Read <a href=\"Guide.html\">the guide</a> or <a href=\"http://example.org/x\">more</a>.</p>"
+                    + "<img src=\"/img/logo.gif\"></body></html>");
+                var page = new HtmlPage(site.Root + "docs/index.html") { useMsHtml = true };
+
+                page.LoadDocument();
+
+                Assert.Equal(new[] { "http://127.0.0.1/guide.html", "http://example.org/x" }, page.linkList.Cast<string>());
+                Assert.Equal(new[] { "http://127.0.0.1/img/logo.gif" }, page.imgList.Cast<string>());
+                Assert.Equal("The Docs", page.title);
+                Assert.Equal("Welcome Read the guide or more .", page.text);
+                Assert.NotEmpty(page.updateDate);
+            }
+        }
+
+        [Fact]
+        public void TaskParserFactoryGivesTheParserOfEachType()
+        {
+            Assert.IsType<IniTaskParser>(TaskParserFactory.CreateTaskParser(TaskParserType.ini));
+            Assert.IsType<XmlTaskParser>(TaskParserFactory.CreateTaskParser(TaskParserType.xml));
+            Assert.IsType<DbTaskParser>(TaskParserFactory.CreateTaskParser(TaskParserType.db));
+            Assert.Null(TaskParserFactory.CreateTaskParser((TaskParserType)7));
+        }
+    }
+}
