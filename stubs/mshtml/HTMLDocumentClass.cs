@@ -27,24 +27,12 @@ namespace mshtml
 
 		public IHTMLElementCollection links
 		{
-			get
-			{
-				List<object> items = new List<object>();
-				foreach (HtmlNode node in Select("//a[@href]|//area[@href]"))
-					items.Add(new HTMLAnchorElementClass(node));
-				return new HTMLElementCollection(items);
-			}
+			get { return Collect("//a[@href]|//area[@href]", node => new HTMLAnchorElementClass(node)); }
 		}
 
 		public IHTMLElementCollection images
 		{
-			get
-			{
-				List<object> items = new List<object>();
-				foreach (HtmlNode node in Select("//img"))
-					items.Add(new HTMLImgElementClass(node));
-				return new HTMLElementCollection(items);
-			}
+			get { return Collect("//img", node => new HTMLImgElementClass(node)); }
 		}
 
 		public string title
@@ -64,10 +52,16 @@ namespace mshtml
 			get { return DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture); }
 		}
 
-		private IEnumerable<HtmlNode> Select(string xpath)
+		private IHTMLElementCollection Collect(string xpath, Func<HtmlNode, object> element)
 		{
+			List<object> items = new List<object>();
 			HtmlNodeCollection nodes = _document.DocumentNode.SelectNodes(xpath);
-			return nodes == null ? (IEnumerable<HtmlNode>)new HtmlNode[0] : nodes;
+			if (nodes != null)
+			{
+				foreach (HtmlNode node in nodes)
+					items.Add(element(node));
+			}
+			return new HTMLElementCollection(items);
 		}
 
 		/// <summary>
