@@ -456,7 +456,7 @@ namespace Spider
 			if (taskInfo.savePos.Length > 0)
 				spider.SetSavePos(taskInfo.savePos);
 			if (taskInfo.dbInfo.Length > 0 && !SqlWorker.SqlConn.ConnectDB(taskInfo.dbInfo))
-				AddLog("Spider.SqlConn: cannot connect to " + taskInfo.dbInfo);
+				AddLog("Spider.SqlConn: cannot connect to the database");
 
 			foreach (SpiderWorker worker in spider.spiderWorker)
 			{
