@@ -63,7 +63,7 @@ namespace Spider
         }
 
         /// <summary>
-        /// Returns false if any range's placeholder number does not appear in the pattern.
+        /// Returns false if any range's placeholder "[n]" does not appear in the pattern.
         /// Otherwise it fills urlList with every combination. It throws if no ranges were added.
         /// </summary>
         public Boolean CreateAddrList()
@@ -72,7 +72,7 @@ namespace Spider
             for (int i = 0; i < fromToList.Count; i++)
             {
                 FromToEle ele = (FromToEle)fromToList[i];
-                if (url.IndexOf(ele.n) == -1)
+                if (url.IndexOf("[" + ele.n + "]") == -1)
                     isExpCorent = false;
             }
 

@@ -24,7 +24,7 @@ namespace Spider.Tests
                 "http://127.0.0.1/2/page8.html", "http://127.0.0.1/2/page9.html", "http://127.0.0.1/2/page10.html",
             }, creator.urlList.Cast<string>());
 
-            creator.AddAnFromToEle("3", "1", "2");
+            creator.AddAnFromToEle("7", "1", "2");
             Assert.False(creator.CreateAddrList());
         }
 
