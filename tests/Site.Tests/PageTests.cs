@@ -64,6 +64,8 @@ public class PageTests
         Assert.Equal("Rendering Markdown with MudBlazor", post.Find("h2").TextContent.Trim());
         Assert.Equal("Rendering Markdown", post.Find("h3").TextContent);
         Assert.Equal("What is supported", post.Find("h4").TextContent);
+        // A paragraph whose source wraps is one paragraph, with no line break.
+        Assert.Equal("Each post is parsed by Markdig and every block\nbecomes a MudBlazor component.", post.Find("h3 + span").InnerHtml);
         Assert.Equal(3, post.FindAll(".mud-list-item").Count);
         Assert.Contains("Keep it simple", post.Find(".md-inline").TextContent);
         Assert.Equal(["public", "class", "public", "string"], post.FindAll(".code-block-kw").Select(k => k.TextContent.Trim('\u00A0')));

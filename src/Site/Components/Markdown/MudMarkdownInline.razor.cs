@@ -74,11 +74,13 @@ partial class MudMarkdownInline
         __builder.CloseComponent();
         break;
       case ContainerInline containerInline:
-        // A plain container adds no element of its own and only renders its children in order.
+        // A plain container adds no element of its own and only renders its children in order,
+        // handing its LineBreak on to them.
         foreach (Inline inline in containerInline)
         {
           __builder.OpenComponent<MudMarkdownInline>(8);
           __builder.AddComponentParameter(9, "Inline", inline);
+          __builder.AddComponentParameter(16, "LineBreak", LineBreak);
           __builder.CloseComponent();
         }
         break;
@@ -93,10 +95,9 @@ partial class MudMarkdownInline
         __builder.AddContent(13, literalInline.Content);
         break;
       case LineBreakInline _:
-        // Parents set LineBreak to false to suppress the <br>.
-        if (!LineBreak)
-          break;
-        __builder.AddMarkupContent(14, "<br>");
+        // Parents set LineBreak to false to suppress the <br>; the break is then white space,
+        // so the words on either side stay apart.
+        __builder.AddMarkupContent(14, LineBreak ? "<br>" : "\n");
         break;
       default:
         // Any unhandled inline is shown as its ToString text.
