@@ -135,18 +135,19 @@ namespace Spider
                     items.Add(column, value);
 
                     _bufferList.Add(items);
-                }
 
-                if (_bufferList.Count > _bufferSize)
-                {
-                    BufferFlowEventArgs e = new BufferFlowEventArgs();
-
-                    e.list = _bufferList;
-                    e.tableName = "PageInfo";
-
-                    if (h != null)
+                    // Flushed under the same lock, so that one thread at a time writes the buffer.
+                    if (_bufferList.Count > _bufferSize)
                     {
-                        h.Invoke(e);
+                        BufferFlowEventArgs e = new BufferFlowEventArgs();
+
+                        e.list = _bufferList;
+                        e.tableName = "PageInfo";
+
+                        if (h != null)
+                        {
+                            h.Invoke(e);
+                        }
                     }
                 }
             }

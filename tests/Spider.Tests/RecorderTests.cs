@@ -50,7 +50,9 @@ namespace Spider.Tests
                 var indexUrl = site.Root + "index.html";
                 host.Do(() =>
                 {
-                    host.Form.txtStartUrls.Text = indexUrl;
+                    // Every page is a start page too, so that three workers record at once.
+                    host.Form.txtStartUrls.Lines = new[] { indexUrl }.Concat(Enumerable.Range(1, 12).Select(i => $"{site.Root}p{i}.html")).ToArray();
+                    host.Form.nudThreadNum.Value = 3;
                     host.Form.cbSearchType.SelectedItem = "global";
                     host.Form.txtSavePos.Text = Path.Combine(host.Folder, "recorded");
                     host.Form.txtDbInfo.Text = Connection;
