@@ -657,6 +657,10 @@ namespace Spider
             string sReturn = "";
             if (sInput.IndexOf("http://") < 0) // 有的URL不完整，要加前面的不完整部分
             {
+                // a link from the root is joined to the page's host, any other to the page's folder
+                int cut = sInput.StartsWith("/") ? sURL.IndexOf('/', 7) : sURL.LastIndexOf('/') + 1;
+                if (cut > 7) sURL = sURL.Substring(0, cut);
+
                 if (!sInput.StartsWith("/") && !sURL.EndsWith("/"))
                 {
                     sReturn = sURL + "/" + sInput;
@@ -946,8 +950,8 @@ namespace Spider
             }
         }
         /// <summary>
-        /// New links are added only if they are not already waiting in the queue. Null or empty
-        /// input is ignored.
+        /// New links are added only if they are neither waiting in the queue nor handed out
+        /// before. Null or empty input is ignored.
         /// </summary>
         public void ImportLinks(ArrayList linkList)
         {
@@ -957,7 +961,7 @@ namespace Spider
             for (int i = 0; i < linkList.Count; i++)
             {
                 // Contains compares with Equals, so string entries are matched by value.
-                if (!_urls.Contains(linkList[i]))
+                if (!_urls.Contains(linkList[i]) && !_finishedUrls.Contains(linkList[i]))
                 {
                     _urls.Add(linkList[i]);
                 }
@@ -965,8 +969,8 @@ namespace Spider
         }
 
         /// <summary>
-        /// Hands out links in first-in, first-out order and removes each one from the queue.
-        /// Returns null when the queue is empty.
+        /// Hands out links in first-in, first-out order and moves each one from the queue to the
+        /// finished ones. Returns null when the queue is empty.
         /// </summary>
         public string OutputALink()
         {
@@ -974,6 +978,7 @@ namespace Spider
             {
                 string s = (string)_urls[0];
                 _urls.RemoveAt(0);
+                _finishedUrls.Add(s);
                 return s;
             }
             else

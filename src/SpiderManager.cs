@@ -26,6 +26,7 @@ namespace Spider
         }
 
         bool _recordDownloadLog;
+        volatile bool _stopped;
 
         public SpiderManager()
         {
@@ -60,6 +61,9 @@ namespace Spider
         private void WorkerWaiting(object sender)
         {
             SpiderWorker worker = (SpiderWorker)sender;
+
+            // After Stop the worker is given no next page, so its chain ends with the page in hand.
+            if (_stopped) return;
 
             if (_linkManager.urls.Count != 0)
             {
@@ -169,6 +173,7 @@ namespace Spider
 
         public void Stop()
         {
+            _stopped = true;
             if (_thread == null) return;
 
             for (int i = 0; i < _thread.Length; i++)

@@ -15,6 +15,7 @@ namespace Spider
         Recorder _recorder;
         DBInformation _dbInformation;
         bool _recordDownloadLog;
+        static readonly string _startFolder = System.Environment.CurrentDirectory;
 
         public SpiderWorker[] spiderWorker
         {
@@ -140,9 +141,9 @@ namespace Spider
 
         public void Run()
         {
-            // Pages are saved relative to the current folder, so the crawl works in its save folder.
-            if (_savePos != null)
-                System.IO.Directory.SetCurrentDirectory(System.IO.Directory.CreateDirectory(_savePos).FullName);
+            // Pages are saved relative to the current folder, so the crawl works in its save folder;
+            // a relative one, or none, is taken from the folder the program started in.
+            System.IO.Directory.SetCurrentDirectory(System.IO.Directory.CreateDirectory(System.IO.Path.Combine(_startFolder, _savePos ?? "")).FullName);
 
             switch (_type)
             {

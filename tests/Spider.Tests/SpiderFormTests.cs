@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace Spider.Tests
@@ -87,24 +88,57 @@ namespace Spider.Tests
         }
 
         [Fact]
-        public void GlobalCrawlAlsoFetchesLinkedPages()
+        public void GlobalCrawlFollowsRelativeLinksOnceEachIntoTheSameRelativeFolderOnEveryStart()
         {
             using (var site = new TestSite())
             using (var host = new FormHost())
             {
-                site.Add("index.html", $"<html><body><a href=\"{site.Root}docs/about.html\">About</a></body></html>")
-                    .Add("docs/about.html", "<html><body>about</body></html>");
+                // A relative link is joined to the page's folder, one from the root to its host.
+                site.Add("index.html", "<html><body><a href=\"docs/about.html\">About</a></body></html>")
+                    .Add("docs/about.html", "<html><body>about <a href=\"/index.html\">Home</a> <a href=\"team.html\">Team</a></body></html>")
+                    .Add("docs/team.html", "<html><body>team</body></html>");
+                var team = Path.Combine(host.Folder, "global", site.Folder, "docs", "team.html");
                 host.Do(() =>
                 {
                     host.Form.txtStartUrls.Text = site.Root + "index.html";
                     host.Form.cbSearchType.SelectedItem = "global";
-                    host.Form.txtSavePos.Text = Path.Combine(host.Folder, "global");
+                    host.Form.txtSavePos.Text = "global";
                     host.Form.btnStart.PerformClick();
                 });
 
-                var about = Path.Combine(host.Folder, "global", site.Folder, "docs", "about.html");
-                FormHost.Eventually(() => File.Exists(about) && new FileInfo(about).Length > 0, "the linked page");
-                Assert.Contains("about", File.ReadAllText(about));
+                FormHost.Eventually(() => File.Exists(team) && new FileInfo(team).Length > 0, "the linked pages");
+                Assert.Contains("about", File.ReadAllText(Path.Combine(host.Folder, "global", site.Folder, "docs", "about.html")));
+                // The home page, handed out once, is not queued again when about links back to it.
+                Assert.Equal(1, site.Requests("index.html"));
+
+                // A second Start saves into the same folder, not into one below it.
+                File.Delete(team);
+                host.Do(() => host.Form.btnStart.PerformClick());
+                FormHost.Eventually(() => File.Exists(team) && new FileInfo(team).Length > 0, "the pages of the second Start");
+            }
+        }
+
+        [Fact]
+        public void StopFetchesNoFurtherPage()
+        {
+            using (var site = new TestSite { Delay = 200 })
+            using (var host = new FormHost())
+            {
+                var pages = Enumerable.Range(1, 10).Select(i => $"p{i}.html").ToList();
+                pages.ForEach(page => site.Add(page, "<html><body>page</body></html>"));
+                host.Do(() =>
+                {
+                    host.Form.txtStartUrls.Lines = pages.Select(page => site.Root + page).ToArray();
+                    host.Form.txtSavePos.Text = Path.Combine(host.Folder, "stopped");
+                    host.Form.btnStart.PerformClick();
+                });
+
+                FormHost.Eventually(() => site.Requests() >= 2, "the crawl");
+                host.Do(() => host.Form.btnStop.PerformClick());
+                var atStop = site.Requests();
+                Thread.Sleep(1500);
+                // The page in hand may still be finished, but no next one is fetched.
+                Assert.InRange(site.Requests(), atStop, atStop + 1);
             }
         }
     }

@@ -9,11 +9,13 @@ namespace Spider.Tests
 {
     /// <summary>
     /// A small web site on 127.0.0.1 for the tests: each path gives its bytes; any other path is a 404.
+    /// It keeps the path of every request, and answers each after Delay milliseconds.
     /// </summary>
     sealed class TestSite : IDisposable
     {
         readonly HttpListener _listener = new HttpListener();
         readonly Dictionary<string, byte[]> _pages = new Dictionary<string, byte[]>();
+        readonly List<string> _requests = new List<string>();
 
         public TestSite()
         {
@@ -33,6 +35,15 @@ namespace Spider.Tests
         /// <summary>The folder that the spider saves this site's pages in: the host with the ':' removed.</summary>
         public string Folder => $"127.0.0.1{Port}";
 
+        public int Delay { get; set; }
+
+        /// <summary>The number of requests for the path, or for any path when it is null.</summary>
+        public int Requests(string path = null)
+        {
+            lock (_requests)
+                return _requests.FindAll(p => path == null || p == "/" + path).Count;
+        }
+
         public TestSite Add(string path, string text, Encoding encoding = null)
         {
             return Add(path, (encoding ?? Encoding.UTF8).GetBytes(text));
@@ -51,6 +62,9 @@ namespace Spider.Tests
             {
                 HttpListenerContext context;
                 try { context = _listener.GetContext(); } catch { return; }
+                lock (_requests)
+                    _requests.Add(context.Request.Url.AbsolutePath);
+                Thread.Sleep(Delay);
                 byte[] body;
                 lock (_pages)
                     _pages.TryGetValue(context.Request.Url.AbsolutePath, out body);
