@@ -364,12 +364,13 @@ namespace Spider
 		}
 
 		/// <summary>
-		/// Runs the window with a saved task loaded, crawling as soon as the window is up.
+		/// Runs the window with a saved task loaded, crawling once the window is shown, when the
+		/// workers' log lines can go through its thread.
 		/// </summary>
 		public void ArgLoad(string profile)
 		{
 			if (LoadTask(profile))
-				this.Load += new System.EventHandler(this.btnStart_Click);
+				this.Shown += new System.EventHandler(this.btnStart_Click);
 			ArgLessLoad();
 		}
 

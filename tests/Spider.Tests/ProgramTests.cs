@@ -56,13 +56,13 @@ namespace Spider.Tests
         {
             using (var site = new TestSite())
             {
-                site.Add("index.html", "<html><body>scheduled</body></html>");
+                site.Add("index.html", "<html><body>scheduled</body></html>").Add("a.html", "a").Add("b.html", "b");
                 var folder = NewFolder();
                 Directory.CreateDirectory(Path.Combine(folder, "tasks"));
                 File.WriteAllLines(Path.Combine(folder, "tasks", "nightly.ini"), new[]
                 {
-                    "taskName-nightly", "searchType-customize", "savePos-" + Path.Combine(folder, "pages"), "threadNum-1",
-                    "startPos-Begin", site.Root + "index.html", "startPos-End",
+                    "taskName-nightly", "searchType-customize", "savePos-" + Path.Combine(folder, "pages"), "threadNum-3",
+                    "startPos-Begin", site.Root + "index.html", site.Root + "a.html", site.Root + "b.html", "startPos-End",
                 });
 
                 var spider = Start(folder, "Spider.exe", "nightly");
@@ -70,6 +70,9 @@ namespace Spider.Tests
                 {
                     var page = Path.Combine(folder, "pages", site.Folder, "index.html");
                     FormHost.Eventually(() => File.Exists(page) && File.ReadAllText(page).Contains("scheduled"), "the profile's page");
+                    // Its three workers log through the window's thread, which stays up.
+                    FormHost.Eventually(() => site.Requests() == 3, "the other pages");
+                    Assert.False(spider.WaitForExit(1000), "the window closed");
                 }
                 finally
                 {
