@@ -520,6 +520,7 @@ namespace Spider
 				{
 					schedule.cbSetProfile.SelectedItem = pTask.Parameters;
 					schedule.txtSetUsername.Text = pTask.AccountName;
+					schedule.rbSetInterfaceOff.Checked = pTask.Hidden;
 					foreach (TaskScheduler.RunOnceTrigger trigger in pTask.Triggers)
 					{
 						schedule.mcSet.Value = trigger.StartTime;

@@ -28,6 +28,7 @@ namespace Spider.Tests
                     schedule.txtSetMin.Text = "45";
                     schedule.txtSetUsername.Text = "alex";
                     schedule.txtSetPassword.Text = "secret";
+                    schedule.rbSetInterfaceOff.Checked = true;
                     schedule.cbSetProfile.SelectedItem = "daily";
                     schedule.btnSetAndForget.PerformClick();
                 });
@@ -54,6 +55,7 @@ namespace Spider.Tests
                 });
                 Assert.Equal(new[] { "weekly" }, tasks.GetTaskNames());
                 Assert.Equal("daily", tasks.OpenTask("weekly").Parameters);
+                Assert.True(tasks.OpenTask("weekly").Hidden);
                 Assert.Equal(new object[] { "weekly" }, form.lbTasks.Items.Cast<object>());
             }
         }
