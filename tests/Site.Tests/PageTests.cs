@@ -1,7 +1,9 @@
+using System.Net;
 using Bunit;
 using Markdig;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
 using Spider.Cache;
 using Spider.Components.Markdown;
 using Spider.Pages;
@@ -73,11 +75,27 @@ public class PageTests
         Assert.Equal("https://github.com/xoofx/markdig", post.Find("a.mud-link").GetAttribute("href"));
     }
 
+    [Fact]
+    public async Task PostPageShowsTheNextPostWhenOnlyItsIdChanges()
+    {
+        await using var ctx = new SiteContext();
+        var post = ctx.Render<Blog>(parameters => parameters.Add(p => p.Id, "1"));
+        post.WaitForAssertion(() => Assert.Contains("Rendering Markdown with MudBlazor", post.Markup));
+
+        post.Render(parameters => parameters.Add(p => p.Id, "3"));
+        post.WaitForAssertion(() => Assert.Contains("Rolling dice in the browser", post.Markup));
+        Assert.DoesNotContain("Rendering Markdown with MudBlazor", post.Markup);
+
+        post.Render(parameters => parameters.Add(p => p.Id, "99"));
+        post.WaitForAssertion(() => Assert.Equal("", post.Markup.Trim()));
+    }
+
     [Theory]
     [InlineData("one")]
     [InlineData("2x")]
     [InlineData("99")]
-    public async Task PostThatIsNotANumberOrNotLoadedIsEmpty(string id)
+    [InlineData("2")]
+    public async Task PostThatIsNotANumberNotLoadedOrNotPublicIsEmpty(string id)
     {
         await using var ctx = new SiteContext();
         var post = ctx.Render<Blog>(parameters => parameters.Add(p => p.Id, id));
@@ -94,6 +112,41 @@ public class PageTests
             .Add(p => p.Markdown, Markdown.Parse("[one](javascript:alert(1)) [two]( VBScript:x) [three](https://example.org/)")));
 
         Assert.Equal(["#", "#", "https://example.org/"], markdown.FindAll("a").Select(a => a.GetAttribute("href")));
+    }
+
+    [Fact]
+    public async Task FragmentLinkJoinsThePageAddressWithoutItsFragment()
+    {
+        await using var ctx = new SiteContext();
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo("/post/1#intro");
+        var markdown = ctx.Render<MudMarkdown>(parameters => parameters.Add(p => p.Markdown, Markdown.Parse("[usage](#usage)")));
+
+        Assert.Equal("http://localhost/post/1#usage", markdown.Find("a").GetAttribute("href"));
+    }
+
+    [Fact]
+    public async Task BlogCacheReadsPastASectionWithoutAValue()
+    {
+        var posts = new Posts("$$title: First\n$$public: true\n$$\n", "$$title: Second\n$$caption:");
+        var cache = new BlogCache(new HttpClient(posts) { BaseAddress = new Uri("http://localhost/") }, NullLogger<BlogCache>.Instance);
+
+        await cache.InitializeAsync();
+
+        Assert.Equal(["First", "Second"], cache.Cache.Values.Select(r => r.Title!.Trim()));
+        Assert.True(cache.Cache[0].Public);
+        Assert.Equal("", cache.Cache[1].Caption);
+    }
+
+    /// <summary>Serves the given texts as files/blogs/0.md, 1.md and so on.</summary>
+    private sealed class Posts(params string[] texts) : HttpMessageHandler
+    {
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            var id = int.Parse(Path.GetFileNameWithoutExtension(request.RequestUri!.AbsolutePath));
+            return Task.FromResult(id < texts.Length
+                ? new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(texts[id]) }
+                : new HttpResponseMessage(HttpStatusCode.NotFound));
+        }
     }
 
     [Fact]

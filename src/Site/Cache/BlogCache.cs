@@ -36,8 +36,9 @@ namespace Spider.Cache
                         {
                             var key = string.Concat(par.TakeWhile(x => x != ':'));
                             // Skips the key plus two characters, e.g. "title: Hello" yields
-                            // "Hello"; this assumes exactly one character after the colon.
-                            var value = par.Remove(0, key.Length + 2);
+                            // "Hello"; this assumes exactly one character after the colon. A
+                            // section without a colon or a value, such as a trailing one, has none.
+                            var value = par.Length < key.Length + 2 ? string.Empty : par.Remove(0, key.Length + 2);
 
                             switch (key)
                             {

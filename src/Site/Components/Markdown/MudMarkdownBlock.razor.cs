@@ -61,7 +61,7 @@ partial class MudMarkdownBlock
         __builder.CloseComponent();
         break;
       case ListBlock listBlock:
-        // Entries are rendered with their own default Typo, because none is passed here.
+        // Typo is passed on to the entries, which forward it to their paragraphs.
         __builder.OpenComponent<MudList<string>>(15);
         __builder.AddComponentParameter(16, "Class", "pa-0 ma-0");
         __builder.AddAttribute(17, "ChildContent", (RenderFragment) (__builder2 =>
@@ -72,6 +72,7 @@ partial class MudMarkdownBlock
           {
             __builder2.OpenComponent<MudMarkdownBlock>(18);
             __builder2.AddComponentParameter(19, "Block", block);
+            __builder2.AddComponentParameter(33, "Typo", Typo);
             __builder2.CloseComponent();
           }
         }));

@@ -18,9 +18,9 @@ public partial class MudMarkdownInline : MudComponentBase {
 
     /// <summary>
     /// A null URL or a script URL becomes "#". A fragment-only link is joined to the current page
-    /// address, so "#intro" targets that page and not the app base URI.
+    /// address without its own fragment, so "#intro" targets that page and not the app base URI.
     /// </summary>
-    private string FixedUrl(string? trail) => trail == null || IsScriptUrl(trail) ? "#" : trail.StartsWith('#') ? navigation.Uri + trail : trail;
+    private string FixedUrl(string? trail) => trail == null || IsScriptUrl(trail) ? "#" : trail.StartsWith('#') ? navigation.Uri.Split('#')[0] + trail : trail;
 
     private static bool IsScriptUrl(string url)
     {

@@ -8,8 +8,8 @@ using Spider.Shared.Content;
 namespace Spider.Pages.Blogs;
 
 /// <summary>
-/// Shows one post by its numeric key in the cache; any id that does not parse or is not cached
-/// renders an empty page.
+/// Shows one public post by its numeric key in the cache; any id that does not parse, is not cached
+/// or is not public renders an empty page.
 /// </summary>
 [Route("/post/{id}")]
 public class Blog : ComponentBase
@@ -24,14 +24,16 @@ public class Blog : ComponentBase
 
     /// <summary>
     /// The cache must be filled before the lookup, otherwise a direct visit to a post URL finds
-    /// nothing.
+    /// nothing. The lookup runs for each new Id, since the router keeps this page from one post
+    /// to the next.
     /// </summary>
-    protected override async Task OnInitializedAsync()
+    protected override async Task OnParametersSetAsync()
     {
         await cache.InitializeAsync();
 
-        // A post is found by key alone; unlike the list page, Public is not checked here.
-        if(int.TryParse(Id, out var _id) && cache.Cache.TryGetValue(_id, out var _record))
+        record = null;
+        // As on the list page, a post that is not public is not shown.
+        if(int.TryParse(Id, out var _id) && cache.Cache.TryGetValue(_id, out var _record) && _record.Public)
         {
             record = _record;
             // Asks for a render once the post is known, since the first render before the await
