@@ -505,8 +505,7 @@ namespace Spider
             sURL = Convert.ToString(sURL.Split('?').GetValue(0));
             foreach (string ext in sExts)
             {
-                string fileExtension = sURL.Substring(sURL.Length - ext.Length, ext.Length).ToLower();
-                if (fileExtension == ext)
+                if (sURL.EndsWith(ext, StringComparison.OrdinalIgnoreCase))
                 {
                     return true;
                 }
@@ -527,7 +526,7 @@ namespace Spider
             sURL = Convert.ToString(sURL.Split('?').GetValue(0));// 有些URL后缀那里有问号，要先去除
             foreach (string ext in sExts)
             {
-                if (sURL.Substring(sURL.Length - ext.Length, ext.Length).ToLower() == ext)
+                if (sURL.EndsWith(ext, StringComparison.OrdinalIgnoreCase))
                 {
                     return true;
                 }
@@ -609,7 +608,7 @@ namespace Spider
         {
             string fileType = fileName;
             int i = fileType.LastIndexOf('.');
-            fileType = fileType.Substring(i, fileType.Length - i);
+            fileType = i < 0 ? "" : fileType.Substring(i, fileType.Length - i);
             return fileType;
         }
 
@@ -689,6 +688,11 @@ namespace Spider
 
             // delete "'"
             sReturn = sReturn.Replace("'", "");
+
+            // "../" and "./" steps are resolved, so that a page has one address however it is reached
+            Uri resolved;
+            if (sReturn.Contains("/.") && Uri.TryCreate(sReturn, UriKind.Absolute, out resolved))
+                sReturn = resolved.AbsoluteUri;
             return sReturn;
         }
 
@@ -946,7 +950,7 @@ namespace Spider
 
             set
             {
-                _multiThreadOpen = false;
+                _multiThreadOpen = value;
             }
         }
         /// <summary>

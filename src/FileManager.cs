@@ -35,7 +35,7 @@ namespace Spider
         private string _temLibPos;
         public string temLibPos
         {
-            get { return _destineLibPos; }
+            get { return _temLibPos; }
         }
         private string _destineLibPos;
         public string destingLibPos

@@ -162,12 +162,12 @@ namespace Spider
 
         public void Pause()
         {
-            _manager.Pause();
+            if (_manager != null) _manager.Pause();
         }
 
         public void Stop()
         {
-            _manager.Stop();
+            if (_manager != null) _manager.Stop();
         }
 
         private void ExcuteCustomizedWork()

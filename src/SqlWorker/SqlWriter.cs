@@ -23,7 +23,10 @@ namespace Spider.SqlWorker
 
         }
 
-        public static void WriteItems(string tableName, NameValueCollection items)
+        /// <summary>
+        /// Adds one row; answers false when the row is not written, such as one whose key is taken.
+        /// </summary>
+        public static bool WriteItems(string tableName, NameValueCollection items)
         {
             try
             {
@@ -51,9 +54,12 @@ namespace Spider.SqlWorker
                 thisDataSet.Tables[tableName].Rows.Add(thisRow);
 
                 sqlDataAdapter.Update(thisDataSet, tableName);
+
+                return true;
             }
             catch
-            {            
+            {
+                return false;
             }
         }
     }

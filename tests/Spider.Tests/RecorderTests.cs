@@ -72,7 +72,7 @@ namespace Spider.Tests
                 Assert.Equal("Renamed", row["title"]);
 
                 // The url is the page's key: a second row for it is refused, and the look-up still finds one.
-                SqlWriter.WriteItems("PageInfo", new NameValueCollection { { "url", indexUrl }, { "title", "Again" } });
+                Assert.False(SqlWriter.WriteItems("PageInfo", new NameValueCollection { { "url", indexUrl }, { "title", "Again" } }));
                 SqlReader.ReadARecord("PageInfo", "url", indexUrl, out row);
                 Assert.Equal("Renamed", row["title"]);
 

@@ -96,7 +96,7 @@ namespace Spider.Tests
                 // A relative link is joined to the page's folder, one from the root to its host.
                 site.Add("index.html", "<html><body><a href=\"docs/about.html\">About</a></body></html>")
                     .Add("docs/about.html", "<html><body>about <a href=\"/index.html\">Home</a> <a href=\"team.html\">Team</a></body></html>")
-                    .Add("docs/team.html", "<html><body>team</body></html>");
+                    .Add("docs/team.html", "<html><body>team <a href=\"../index.html\">Home</a></body></html>");
                 var team = Path.Combine(host.Folder, "global", site.Folder, "docs", "team.html");
                 host.Do(() =>
                 {
@@ -107,8 +107,9 @@ namespace Spider.Tests
                 });
 
                 FormHost.Eventually(() => File.Exists(team) && new FileInfo(team).Length > 0, "the linked pages");
+                Thread.Sleep(500);
                 Assert.Contains("about", File.ReadAllText(Path.Combine(host.Folder, "global", site.Folder, "docs", "about.html")));
-                // The home page, handed out once, is not queued again when about links back to it.
+                // The home page, handed out once, is not queued again when about or team links back to it.
                 Assert.Equal(1, site.Requests("index.html"));
 
                 // A second Start saves into the same folder, not into one below it.
