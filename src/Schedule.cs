@@ -298,7 +298,10 @@ namespace Spider
 				return Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Replace(@"file:\","") + @"\Spider.exe";
 			}
 		}
-		public void SetAndForget()
+		/// <summary>
+		/// Saves the task as the form shows it and closes the form; answers whether it was saved.
+		/// </summary>
+		public bool SetAndForget()
 		{
 			string taskName = txtSetName.Text;
 
@@ -306,25 +309,21 @@ namespace Spider
 			Task task = tasks.CreateTask(taskName);
 
 			task.ApplicationName = strAppPath;
-			// The selected profile name becomes the only command-line argument, which Main reads
-			// back as args[0] to start a scheduled run.
-			task.Parameters = cbSetProfile.SelectedItem.ToString();
+			// The profile name, picked or typed, becomes the only command-line argument, which Main
+			// reads back as args[0] to start a scheduled run.
+			task.Parameters = cbSetProfile.Text;
 			task.SetAccountInformation(txtSetUsername.Text, txtSetPassword.Text);
 
 			
 
-			// Hour and minute must parse as 16-bit integers; the key filter also lets a decimal
-			// point through, which makes this conversion throw.
+			// Hour and minute are whole numbers of a time of day, as the click handler checked.
 			short Hr = Convert.ToInt16(txtSetHour.Text);
 			short Min = Convert.ToInt16(txtSetMin.Text);
 			// Minutes are not zero-padded, so 9 and 5 give "9:5:00".
 			string time = Hr + ":" + Min + ":" + "00";
-			string date =  mcSet.Value.ToString();
-			// Removing 9 characters from index 10 keeps only the date part, so this depends on the
-			// current culture formatting dates as ten characters followed by a nine-character
-			// time.
-			string newDate = date.Remove(10, 9);
-			string fullDate = newDate + " " + time;
+			// The date part alone, in the current culture's short form, which the conversion below reads.
+			string date =  mcSet.Value.ToShortDateString();
+			string fullDate = date + " " + time;
 			DateTime NewTime = Convert.ToDateTime(fullDate);
 
 			// The On button maps to a visible task and Off to a hidden one.
@@ -340,11 +339,13 @@ namespace Spider
 			
 			task.Triggers.Add(new RunOnceTrigger(NewTime));
 			
-			// A failed save is only reported; the task and scheduler are still closed and the form
-			// closes either way.
+			// A failed save is reported and answered; the task and scheduler are still closed and
+			// the form closes either way.
+			bool saved = false;
 			try
 			{
 				task.Save();
+				saved = true;
 			}
 			catch (System.Exception e)
 			{
@@ -354,21 +355,26 @@ namespace Spider
 			task.Close();
 			tasks.Dispose();
 			this.Close();
+			return saved;
 		}
 		private void btnSetAndForget_Click(object sender, System.EventArgs e)
 		{
 			// The button caption selects the mode: the original caption creates a task, any other
 			// caption replaces the task named when the form loaded.
-			if(btnSetAndForget.Text == "Set and Forget")
+			bool create = btnSetAndForget.Text == "Set and Forget";
+			// Both modes are checked before anything is saved or deleted; the account is asked for
+			// only when a task is created. The profile check compares against the combo box's
+			// placeholder text, so an unchanged selection counts as unfilled. The hour and minute
+			// must be a time of day.
+			byte hour, minute;
+			if(txtSetName.Text == "" || !byte.TryParse(txtSetHour.Text, out hour) || hour > 23 || !byte.TryParse(txtSetMin.Text, out minute) || minute > 59 || (create && (txtSetPassword.Text == "" || txtSetUsername.Text == "")) || cbSetProfile.Text == "" || cbSetProfile.Text == "Startup Profile")
 			{
-				// The profile check compares against the combo box's placeholder text, so an
-				// unchanged selection counts as unfilled.
-				if(txtSetName.Text == "" || txtSetHour.Text == "" || txtSetMin.Text == "" || txtSetPassword.Text == "" || txtSetUsername.Text == "" || cbSetProfile.Text == "Startup Profile")
-				{
-					MessageBox.Show("You must first fill out all the details before you set a schedule");
-					return;
-				}
+				MessageBox.Show("You must first fill out all the details before you set a schedule");
+				return;
+			}
 
+			if(create)
+			{
 				SetAndForget();
 		
 				// After a create, the caller's task list is rebuilt from every task the scheduler
@@ -388,10 +394,10 @@ namespace Spider
 			else
 			{
 				// The old task is deleted before the new one is saved, so a rename removes the
-				// previous name and adds the new one to the list.
+				// previous name and adds the new one to the list once it is saved.
 				DeleteTaskByName();
-				SetAndForget();
-				lbTasksTemp.Items.Add(txtSetName.Text);						
+				if (SetAndForget())
+					lbTasksTemp.Items.Add(txtSetName.Text);
 				this.Close();
 			}
 		}

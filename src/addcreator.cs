@@ -129,13 +129,15 @@ namespace Spider
             for (int jj = 0; jj < fromToList.Count; jj++)
             {
                 ss = url.IndexOf("[", ss);
+                // no bracket is left for the ranges still to place
+                if (ss < 0) break;
                 ss++;
                 // Only the single character after "[" is read, so placeholder numbers must be one
                 // digit.
                 string s2 = url.Substring(ss, 1);
                 int ww = 0;
                 FromToEle oldEle2 = (FromToEle)fromToList[ww];
-                while (ww < fromToList.Count && oldEle2.n != s2)
+                while (ww < fromToList.Count - 1 && oldEle2.n != s2)
                 {
                     ww++;
                     oldEle2 = (FromToEle)fromToList[ww];
@@ -144,7 +146,9 @@ namespace Spider
                     fromToList2.Add(oldEle2);
                 else
                 {
-                    // 指定的不对
+                    // 指定的不对: a bracket that is no range's placeholder is passed over, and the
+                    // next one is read for this range
+                    jj--;
                 }
             }
 

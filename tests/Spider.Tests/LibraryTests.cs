@@ -26,6 +26,13 @@ namespace Spider.Tests
 
             creator.AddAnFromToEle("7", "1", "2");
             Assert.False(creator.CreateAddrList());
+
+            // A bracket that is no range's placeholder stays as it is.
+            creator = new AddCreator();
+            creator.GetAddExp("http://127.0.0.1/list[a]/page[1].html");
+            creator.AddAnFromToEle("1", "1", "2");
+            Assert.True(creator.CreateAddrList());
+            Assert.Equal(new[] { "http://127.0.0.1/list[a]/page1.html", "http://127.0.0.1/list[a]/page2.html" }, creator.urlList.Cast<string>());
         }
 
         [Fact]
