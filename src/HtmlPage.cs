@@ -237,10 +237,12 @@ namespace Spider
 
             if (!CreatePath(fileName)) return false;
             
+            WebResponse reponse = null;
+            FileStream vgif = null;
             try
             {
                 WebRequest remoteFile = WebRequest.Create(url);
-                WebResponse reponse = remoteFile.GetResponse();
+                reponse = remoteFile.GetResponse();
 
                 Stream sIn = reponse.GetResponseStream();
 
@@ -248,7 +250,7 @@ namespace Spider
 
                 byte[] nByte = new byte[BUFFER_SIZE + 1];
 
-                FileStream vgif = new FileStream(fileName, FileMode.Create);
+                vgif = new FileStream(fileName, FileMode.Create);
 
                 while ((BytesRead = sIn.Read(nByte, 0, BUFFER_SIZE)) > 0)
                 {
@@ -261,6 +263,9 @@ namespace Spider
             }
             catch
             {
+                // the file and the response are let go, so that the connection is free for the next request
+                if (vgif != null) vgif.Close();
+                if (reponse != null) reponse.Close();
                 return false;
             }
         }
@@ -340,7 +345,7 @@ namespace Spider
 
             if (!Directory.Exists(_path)) Directory.CreateDirectory(_path);
 
-            Match matchMeta = Regex.Match(textToSave, @"<base\s*href\s*=\s*.*>", RegexOptions.IgnoreCase);
+            Match matchMeta = Regex.Match(textToSave, @"<base\s*href\s*=\s*[^>]*>", RegexOptions.IgnoreCase);
 
             if (matchMeta.Success)
             {
@@ -507,7 +512,9 @@ namespace Spider
 
                 System.IO.Stream sIn = response.GetResponseStream();
 
-                System.IO.StreamReader sr = new StreamReader(sIn, Encoding.Default);
+                // the charset that the response names, else the system's
+                Encoding encoding = response.ContentType.ToLower().Contains("charset=") ? Encoding.GetEncoding(((HttpWebResponse)response).CharacterSet) : Encoding.Default;
+                System.IO.StreamReader sr = new StreamReader(sIn, encoding);
                 _sourceCode = sr.ReadToEnd();
                 sr.Close();
 

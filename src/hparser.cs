@@ -120,7 +120,7 @@ namespace Spider
                 if (newUrl.StartsWith(aboutBlank))
                 {
                     newUrl = newUrl.Remove(0, aboutBlank.Length);
-                    newUrl = CombineUrl(domainUrl, newUrl);
+                    newUrl = CombineUrl(domainUrl ?? "", newUrl);
                 }
 
                 if (newUrl.IndexOf("\\") != -1)
@@ -148,7 +148,7 @@ namespace Spider
             }
 
             UriBuilder uri = new UriBuilder(url);
-            domainUrl = "http://" + uri.Host;
+            domainUrl = uri.Uri.GetLeftPart(UriPartial.Authority);
             return true;
 
         }
@@ -172,15 +172,21 @@ namespace Spider
             try
             {
                 Byte[] pageData = wClient.DownloadData(url);
-                // The bytes are decoded with the system's default code page, whatever charset the
-                // page declares.
-                _doc.body.innerHTML = Encoding.Default.GetString(pageData);
+                // The bytes are decoded with the charset that the response names, else with the
+                // system's default code page.
+                string contentType = wClient.ResponseHeaders?[HttpResponseHeader.ContentType] ?? "";
+                Encoding encoding = contentType.ToLower().Contains("charset=") ? Encoding.GetEncoding(new System.Net.Mime.ContentType(contentType).CharSet) : Encoding.Default;
+                _doc.body.innerHTML = encoding.GetString(pageData);
                 return true;
             }
             catch
             {
                 _doc = null;
                 return false;
+            }
+            finally
+            {
+                wClient.Dispose();
             }
         }
 
@@ -201,8 +207,9 @@ namespace Spider
             for (int i = 0; i < _doc.links.length; i++)
             {
 
-                mshtml.HTMLAnchorElementClass link =
-                    (mshtml.HTMLAnchorElementClass)_doc.links.item(i, i);
+                // The links hold image maps' areas too, so each is read as an element.
+                mshtml.IHTMLElement link =
+                    (mshtml.IHTMLElement)_doc.links.item(i, i);
                 string url = (string)link.getAttribute("href", 0);
 
                 // The result goes through the shared field, so it holds the last link converted.

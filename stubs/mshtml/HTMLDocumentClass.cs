@@ -27,7 +27,7 @@ namespace mshtml
 
 		public IHTMLElementCollection links
 		{
-			get { return Collect("//a[@href]|//area[@href]", node => new HTMLAnchorElementClass(node)); }
+			get { return Collect("//a[@href]|//area[@href]", node => node.Name == "area" ? (object)new HTMLAreaElementClass(node) : new HTMLAnchorElementClass(node)); }
 		}
 
 		public IHTMLElementCollection images
@@ -151,7 +151,12 @@ namespace mshtml
 		}
 	}
 
-	public class HTMLAnchorElementClass
+	public interface IHTMLElement
+	{
+		object getAttribute(string name, int flags);
+	}
+
+	public class HTMLAnchorElementClass : IHTMLElement
 	{
 		private readonly HtmlNode _node;
 
@@ -167,6 +172,24 @@ namespace mshtml
 		{
 			string value = _node.GetAttributeValue(name, null);
 			return flags == 0 && string.Equals(name, "href", StringComparison.OrdinalIgnoreCase) ? HTMLDocumentClass.Resolve(value) : value;
+		}
+	}
+
+	/// <summary>
+	/// An image map's area, which the engine lists among the links as an element of its own class.
+	/// </summary>
+	public class HTMLAreaElementClass : IHTMLElement
+	{
+		private readonly IHTMLElement _link;
+
+		internal HTMLAreaElementClass(HtmlNode node)
+		{
+			_link = new HTMLAnchorElementClass(node);
+		}
+
+		public object getAttribute(string name, int flags)
+		{
+			return _link.getAttribute(name, flags);
 		}
 	}
 

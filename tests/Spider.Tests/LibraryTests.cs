@@ -40,17 +40,23 @@ namespace Spider.Tests
         {
             using (var site = new TestSite())
             {
-                site.Add("docs/index.html", "<html><head><title>The Docs</title><script>var hidden = 1;</script></head><body>"
-                    + "<h1>Welcome</h1> <p>Read <a href=\"Guide.html\">the guide</a> or <a href=\"http://example.org/x\">more</a>.</p>"
-                    + "<img src=\"/img/logo.gif\"></body></html>");
+                site.Add("docs/index.html", "<html><head><title>The Docs, 新版</title><script>var hidden = 1;</script></head><body>"
+                    + "<h1>Café</h1> <p>Read <a href=\"Guide.html\">the guide</a> or <a href=\"http://example.org/x\">more</a>.</p>"
+                    + "<img src=\"/img/logo.gif\" usemap=\"#m\"><map name=\"m\"><area href=\"map.html\"></map></body></html>",
+                    System.Text.Encoding.GetEncoding("gb2312"), "gb2312");
                 var page = new HtmlPage(site.Root + "docs/index.html") { useMsHtml = true };
 
                 page.LoadDocument();
 
-                Assert.Equal(new[] { "http://127.0.0.1/guide.html", "http://example.org/x" }, page.linkList.Cast<string>());
-                Assert.Equal(new[] { "http://127.0.0.1/img/logo.gif" }, page.imgList.Cast<string>());
-                Assert.Equal("The Docs", page.title);
-                Assert.Equal("Welcome Read the guide or more .", page.text);
+                // Relative links keep the page's port; an image map's area is a link too.
+                Assert.Equal(new[] { site.Root + "guide.html", "http://example.org/x", site.Root + "map.html" }, page.linkList.Cast<string>());
+                Assert.Equal(new[] { site.Root + "img/logo.gif" }, page.imgList.Cast<string>());
+                // The page is read in the charset that it is served with, with MsHtml or without.
+                Assert.Equal("The Docs, 新版", page.title);
+                Assert.Equal("Café Read the guide or more .", page.text);
+                var plain = new HtmlPage(site.Root + "docs/index.html");
+                plain.LoadDocument();
+                Assert.Equal("The Docs, 新版", plain.title);
                 Assert.NotEmpty(page.updateDate);
             }
         }

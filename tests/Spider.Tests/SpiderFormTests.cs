@@ -62,7 +62,7 @@ namespace Spider.Tests
             using (var site = new TestSite())
             using (var host = new FormHost())
             {
-                site.Add("index.html", $"<html><head><title>Home</title></head><body><a href=\"{site.Root}about.html\">About</a><img src=\"{site.Root}img/logo.gif\"></body></html>")
+                site.Add("index.html", $"<html><head><base href=\"{site.Root}\"><title>Home</title></head><body><a href=\"{site.Root}about.html\">About</a><img src=\"{site.Root}img/logo.gif\"></body></html>")
                     .Add("news.html", "<html><body>news</body></html>")
                     .Add("about.html", "<html><body>about</body></html>")
                     .Add("img/logo.gif", Gif);
@@ -79,6 +79,8 @@ namespace Spider.Tests
                 var index = File.ReadAllText(Path.Combine(saved, "index.html"));
                 Assert.DoesNotContain("http://", index);
                 Assert.Contains("src=\"img/logo.gif\"", index);
+                // The base tag goes, and the page after it stays.
+                Assert.DoesNotContain("<base", index);
                 Assert.Contains("<title>Home</title>", index);
                 Assert.Equal(Gif, File.ReadAllBytes(Path.Combine(saved, "img", "logo.gif")));
                 Assert.True(File.Exists(Path.Combine(saved, "news.html")));

@@ -9,13 +9,15 @@ namespace Spider.Tests
 {
     /// <summary>
     /// A small web site on 127.0.0.1 for the tests: each path gives its bytes; any other path is a 404.
-    /// It keeps the path of every request, and answers each after Delay milliseconds.
+    /// It keeps the path of every request, and answers each after Delay milliseconds. A text added with
+    /// a charset is served with that charset named.
     /// </summary>
     sealed class TestSite : IDisposable
     {
         readonly HttpListener _listener = new HttpListener();
         readonly Dictionary<string, byte[]> _pages = new Dictionary<string, byte[]>();
         readonly List<string> _requests = new List<string>();
+        readonly Dictionary<string, string> _charsets = new Dictionary<string, string>();
 
         public TestSite()
         {
@@ -44,8 +46,10 @@ namespace Spider.Tests
                 return _requests.FindAll(p => path == null || p == "/" + path).Count;
         }
 
-        public TestSite Add(string path, string text, Encoding encoding = null)
+        public TestSite Add(string path, string text, Encoding encoding = null, string charset = null)
         {
+            lock (_pages)
+                _charsets["/" + path] = charset;
             return Add(path, (encoding ?? Encoding.UTF8).GetBytes(text));
         }
 
@@ -66,8 +70,14 @@ namespace Spider.Tests
                     _requests.Add(context.Request.Url.AbsolutePath);
                 Thread.Sleep(Delay);
                 byte[] body;
+                string charset;
                 lock (_pages)
+                {
                     _pages.TryGetValue(context.Request.Url.AbsolutePath, out body);
+                    _charsets.TryGetValue(context.Request.Url.AbsolutePath, out charset);
+                }
+                if (charset != null)
+                    context.Response.ContentType = "text/html; charset=" + charset;
                 context.Response.StatusCode = body == null ? 404 : 200;
                 if (body != null)
                 {
