@@ -715,14 +715,15 @@ namespace Spider
             // extended name
             tempLink = UrlParser.ExtNameLink(tempLink);
 
-            // only one file
-            if (tempLink.IndexOf(UrlParser.GetFilePath(pageFileName))==-1)
+            // only one file; a link in the page's folder, or below it, is written from that folder
+            string filePath = UrlParser.GetFilePath(pageFileName) + "/";
+            if (!tempLink.StartsWith(filePath))
             {
                 savePos = backDir + tempLink;
             }
             else
             {
-                savePos = tempLink;
+                savePos = tempLink.Substring(filePath.Length);
             }
             return savePos;
         }

@@ -79,6 +79,7 @@ namespace Spider.Tests
                 var index = File.ReadAllText(Path.Combine(saved, "index.html"));
                 Assert.DoesNotContain("http://", index);
                 Assert.Contains("src=\"img/logo.gif\"", index);
+                Assert.Contains("href=\"about.html\"", index);
                 // The base tag goes, and the page after it stays.
                 Assert.DoesNotContain("<base", index);
                 Assert.Contains("<title>Home</title>", index);
