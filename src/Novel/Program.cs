@@ -59,6 +59,7 @@ namespace Spider
 
         static void Run(Dictionary<string, string> dictUrls, int threadId)
         {
+            bool reachedTotal = false;
             foreach (string url in dictUrls.Keys)
             {
                 // The section key is registered before fetching, so a failed page still appears in
@@ -96,10 +97,11 @@ namespace Spider
                 lock (lockObj)
                 {
                     dealedCount++;
+                    reachedTotal = dealedCount == totalCount;
                 }
             }
-            // The thread whose run reaches the total writes the combined text file.
-            if (dealedCount == totalCount)
+            // The thread whose count, under the lock, reached the total writes the combined text file.
+            if (reachedTotal)
             {
                 WriteToTxt();
             }
@@ -125,14 +127,16 @@ namespace Spider
         private static string GetHtml(string url)
         {
             string result = "";
-            // Any network or read error is swallowed and yields an empty result.
+            HttpWebResponse myRes = null;
+            // Any network or read error is swallowed and yields an empty result, once the response
+            // is let go.
             try
             {
                 WebRequest myReq = WebRequest.Create(url);
                 // Sends the current Windows user's credentials in case the site requires
                 // authentication.
                 myReq.Credentials = CredentialCache.DefaultCredentials;
-                HttpWebResponse myRes = (HttpWebResponse)myReq.GetResponse();
+                myRes = (HttpWebResponse)myReq.GetResponse();
                 Stream receiveStream = myRes.GetResponseStream();
                 StreamReader sr = new StreamReader(receiveStream, encoding);
 
@@ -142,8 +146,11 @@ namespace Spider
                 receiveStream.Close();
                 myRes.Close();
             }
-            catch
+            catch (Exception e)
             {
+                // an error status comes with its own response
+                WebResponse failed = myRes ?? (e as WebException)?.Response;
+                if (failed != null) failed.Close();
             }
             return result;
         }
@@ -170,7 +177,7 @@ namespace Spider
                 // way.
                 text = string.Format("第{0}节", gn.Groups["index"].Value.PadLeft(3, '0'));
                 string url = m.Groups["url"].Value;
-                url = url.StartsWith("http://") ? url : string.Format("{0}/{1}", webUrl.TrimEnd('/'), url);
+                url = url.StartsWith("http://") || url.StartsWith("https://") ? url : string.Format("{0}/{1}", webUrl.TrimEnd('/'), url);
                 // The first link text seen for a URL wins. Repeated links to the same page are
                 // fetched only once.
                 if (!dictUrl.ContainsKey(url))
