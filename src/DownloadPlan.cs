@@ -189,7 +189,7 @@ namespace Spider
                     _currentTime = System.DateTime.Now.ToLongTimeString();
                     while (Earlier(_currentTime, time, (int)DateEquelType.DATE_AND_TIME))
                     {
-                        _currentDate = System.DateTime.Now.ToShortDateString();
+                        _currentTime = System.DateTime.Now.ToLongTimeString();
                     }
                     break;
             }
@@ -205,7 +205,8 @@ namespace Spider
         private bool Earlier(string time1, string time2, int type)
         {
             // DATE compares whole parsed values; every other type falls through to the
-            // field-by-field path.
+            // field-by-field path, which DATE_AND_TIME shares with TIME, since WaitingUntilPast
+            // keeps only the time of its target.
             if (type == (int)DateEquelType.DATE)
             {
                 DateTime d1 = DateTime.Parse(time1);
@@ -218,15 +219,15 @@ namespace Spider
             else
             {
                 bool flag = false;
-                if (type == (int)DateEquelType.TIME)
+                if (type == (int)DateEquelType.TIME || type == (int)DateEquelType.DATE_AND_TIME)
                 {
                     // Fields are compared left to right, so hours decide before minutes. For
                     // example, 09:59 against 10:00 stops at the first field with 9 < 10 and
                     // returns true.
                     string[] time1s = time1.Split(':'), time2s = time2.Split(':');
-                    // Loops over time1's fields. time2 must have at least as many fields, or the
-                    // indexing throws.
-                    for (int i = 0; i < time1s.Length; i++)
+                    // Loops over the fields that both have, so an hh:mm target is reached in its
+                    // minute, whatever the seconds of time1.
+                    for (int i = 0; i < time1s.Length && i < time2s.Length; i++)
                     {
                         // Each field must be numeric, or Convert.ToInt32 throws a FormatException.
                         int d1 = Convert.ToInt32(time1s[i]), d2 = Convert.ToInt32(time2s[i]);
@@ -243,8 +244,8 @@ namespace Spider
                         }
                     }
                 }
-                // Equal times, and any type other than DATE or TIME, return false, meaning "not
-                // earlier".
+                // Equal times, and any type other than DATE, TIME or DATE_AND_TIME, return false,
+                // meaning "not earlier".
                 return flag;
             }
         }

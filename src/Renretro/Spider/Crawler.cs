@@ -108,13 +108,15 @@ namespace Renretro.Spider
                 }
                 if (collectingUrl != null)
                 {
+                    // each wait for an empty queue is counted from the last page found
+                    allowableOvertime = 0;
                     WebPage page = HtmlDownloader.GetWebPage(collectingUrl);
                     if (page.HtmlSource == "404错误")
                         continue;
                     WebPageAccessor.SaveWebPage(page);
                     SaveAnchors(page.Anchors);
-                    anchorCount += page.Anchors.Count;
-                    pageCount++;
+                    Interlocked.Add(ref anchorCount, page.Anchors.Count);
+                    Interlocked.Increment(ref pageCount);
                     savingUrl = page.Uri;
                 }
                 else break;

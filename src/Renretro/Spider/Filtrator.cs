@@ -61,10 +61,14 @@ namespace Renretro.Spider
         public virtual bool Filter(Uri uri)
         {
             string uriMd5 = HtmlParser.GetMd5(uri.AbsoluteUri);
-            if (!urlMd5List.Contains(uriMd5))
+            // the crawler's threads share the list, so the check and the add are one step
+            lock (urlMd5List)
             {
-                urlMd5List.Add(uriMd5);
-                return false;
+                if (!urlMd5List.Contains(uriMd5))
+                {
+                    urlMd5List.Add(uriMd5);
+                    return false;
+                }
             }
             return true;
         }

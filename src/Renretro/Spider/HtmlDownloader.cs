@@ -24,7 +24,8 @@ namespace Renretro.Spider
             WebPage webPage = new WebPage();
             webPage.Uri = url;
             WebClient client = new WebClient();
-            client.Headers.Add("Accept-Encoding", "gzip,deflate");
+            // only the encoding that is unpacked below is asked for
+            client.Headers.Add("Accept-Encoding", "gzip");
             try
             {
                 byte[] sourceArray = client.DownloadData(url);
@@ -46,6 +47,10 @@ namespace Renretro.Spider
             {
                 webPage.HtmlSource = "404错误";
                 return webPage;
+            }
+            finally
+            {
+                client.Dispose();
             }
             return webPage;
         }
