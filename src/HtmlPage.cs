@@ -11,12 +11,12 @@ namespace Spider
 {
     public class HtmlPage
     {
-        private NewFileEventHandler f;
+        private NewFileEventHandler _findNewFile;
 
         public event NewFileEventHandler findNewFile
         {
-            add { f += value; }
-            remove { f -= value; }
+            add { _findNewFile += value; }
+            remove { _findNewFile -= value; }
         }
 
         string _url;

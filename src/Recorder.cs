@@ -13,19 +13,19 @@ namespace Spider
         int _bufferSize;
         LinkSaveMode _saveMode;
 
-        BufferOverFlowEventHandler h;
+        BufferOverFlowEventHandler _bufferOverFlow;
 
-        public event BufferOverFlowEventHandler _bufferOverFlow
+        public event BufferOverFlowEventHandler bufferOverFlow
         {
-            remove { h -= value; }
-            add { h += value; }
+            remove { _bufferOverFlow -= value; }
+            add { _bufferOverFlow += value; }
         }
 
         public Recorder()
         {
             _bufferSize = 2;
             _bufferList = new System.Collections.ArrayList();
-            h += new BufferOverFlowEventHandler(SaveToDB);
+            _bufferOverFlow += new BufferOverFlowEventHandler(SaveToDB);
             _saveMode = LinkSaveMode.database;
         }
 
@@ -144,9 +144,9 @@ namespace Spider
                         e.list = _bufferList;
                         e.tableName = "PageInfo";
 
-                        if (h != null)
+                        if (_bufferOverFlow != null)
                         {
-                            h.Invoke(e);
+                            _bufferOverFlow.Invoke(e);
                         }
                     }
                 }

@@ -18,11 +18,11 @@ namespace Spider
         LinkManager _linkManager;
         Recorder _recorder;
 
-        TaskCompleteEventHandler g;
+        TaskCompleteEventHandler _taskComplete;
         public event TaskCompleteEventHandler taskComplete
         {
-            remove { g -= value; }
-            add { g += value; }
+            remove { _taskComplete -= value; }
+            add { _taskComplete += value; }
         }
 
         bool _recordDownloadLog;
