@@ -154,7 +154,7 @@ namespace Spider
             // the sum are not kept.
             DateTime p = DateTime.Now + span;
             String time = p.ToShortTimeString();
-            WaitingUntil(time, (int)DateEquelType.DATE_AND_TIME);
+            WaitingUntil(time, DateEquelType.DATE_AND_TIME);
         }
 
         /// <summary>
@@ -167,27 +167,27 @@ namespace Spider
             // stays busy until the loop ends.
             switch (type)
             {
-                case (int)DateEquelType.DATE:
+                case DateEquelType.DATE:
                     // Short date strings follow the current culture, and DateTime.Parse reads them
                     // back under the same culture.
                     _currentDate = System.DateTime.Now.ToShortDateString();
-                    while (Earlier(_currentDate, time, (int)DateEquelType.DATE))
+                    while (Earlier(_currentDate, time, DateEquelType.DATE))
                     {
                         _currentDate = System.DateTime.Now.ToShortDateString();
                     }
                     break;
-                case (int)DateEquelType.TIME:
+                case DateEquelType.TIME:
                     // The long time string includes seconds, so it has one more ':' field than an
                     // hh:mm target.
                     _currentTime = System.DateTime.Now.ToLongTimeString();
-                    while (Earlier(_currentTime, time, (int)DateEquelType.TIME))
+                    while (Earlier(_currentTime, time, DateEquelType.TIME))
                     {
                         _currentTime = System.DateTime.Now.ToLongTimeString();
                     }
                     break;
-                case (int)DateEquelType.DATE_AND_TIME:
+                case DateEquelType.DATE_AND_TIME:
                     _currentTime = System.DateTime.Now.ToLongTimeString();
-                    while (Earlier(_currentTime, time, (int)DateEquelType.DATE_AND_TIME))
+                    while (Earlier(_currentTime, time, DateEquelType.DATE_AND_TIME))
                     {
                         _currentTime = System.DateTime.Now.ToLongTimeString();
                     }
@@ -207,7 +207,7 @@ namespace Spider
             // DATE compares whole parsed values; every other type falls through to the
             // field-by-field path, which DATE_AND_TIME shares with TIME, since WaitingUntilPast
             // keeps only the time of its target.
-            if (type == (int)DateEquelType.DATE)
+            if (type == DateEquelType.DATE)
             {
                 DateTime d1 = DateTime.Parse(time1);
                 DateTime d2 = DateTime.Parse(time2);
@@ -219,7 +219,7 @@ namespace Spider
             else
             {
                 bool flag = false;
-                if (type == (int)DateEquelType.TIME || type == (int)DateEquelType.DATE_AND_TIME)
+                if (type == DateEquelType.TIME || type == DateEquelType.DATE_AND_TIME)
                 {
                     // Fields are compared left to right, so hours decide before minutes. For
                     // example, 09:59 against 10:00 stops at the first field with 9 < 10 and

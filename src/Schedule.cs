@@ -385,7 +385,7 @@ namespace Spider
 				foreach (string sTask in rTasks)
 				{
 					TaskScheduler.Task pTask = pTaskScheduler.OpenTask(sTask);
-					lbTasksTemp.Items.Add(pTask.Name.ToString());
+					lbTasksTemp.Items.Add(pTask.Name);
 					pTask.Close();
 				}
 				pTaskScheduler.Dispose();
@@ -420,7 +420,7 @@ namespace Spider
 
 		static bool CheckForNumeric( char ch)
 		{
-			int iAscii = (int)ch;
+			int iAscii = ch;
 			// Accepts digits, the period and backspace; every other key is swallowed by the
 			// callers.
 			if((iAscii >= 48 && iAscii <= 57) || iAscii == 46 || iAscii == 8)

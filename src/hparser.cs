@@ -220,7 +220,7 @@ namespace Spider
 
             // Only anchor links are kept in the field. Image links are only returned.
             _anchorLinks = sLinks;
-            oLinks = (Object)sLinks;
+            oLinks = sLinks;
             return true;
         }
 
@@ -246,7 +246,7 @@ namespace Spider
                 sLinks.Add(_standUrl);
 
             }
-            oLinks = (Object)sLinks;
+            oLinks = sLinks;
             return true;
         }
 
