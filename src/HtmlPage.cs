@@ -226,9 +226,7 @@ namespace Spider
         {
             const int BUFFER_SIZE = 1024;
 
-            String fileName = url;
-
-            fileName = UrlParser.GetFileName(url);
+            String fileName = UrlParser.GetFileName(url);
 
             _currentFileInfo.url = url;
             _currentFileInfo.savePos = fileName;
@@ -422,9 +420,7 @@ namespace Spider
 
                 string link = match.Groups[1].ToString();
 
-                string strNew = link;
-
-                strNew = UrlParser.ProcessURL(strNew, _url);
+                string strNew = UrlParser.ProcessURL(link, _url);
 
                 if (UrlParser.IsFileFormat(strNew))
                 {

@@ -179,9 +179,8 @@ namespace Spider
                     // save wholePage
                     _hPage.SaveWholePage();
                 }
-                catch (Exception e)
+                catch
                 {
-                    string s = e.Message;
                 }
                 finally
                 {

@@ -55,7 +55,7 @@ namespace Spider
 
 			//Create and instantiate a Class custom comparer object
 			//This will override the default comparer used in the .Sort of the array below
-			IComparer MyCompare = new myDefaultClass();; 
+			IComparer MyCompare = new myDefaultClass();
 			// The hashtable has no order, so sorting makes output stable between runs.
 			arrMatch.Sort(MyCompare);
 

@@ -14,8 +14,6 @@ namespace Spider.SqlWorker
 
         public static void ModifyARecord(string tableName, string indexColumn, string indexValue, string targetColumn, string targetValue)
         {
-            NameValueCollection itemsResult = new NameValueCollection();
-
             DataSet thisDataSet = new DataSet();
 
             string comSem = "select * from " + new SqlCommandBuilder().QuoteIdentifier(tableName);
