@@ -41,15 +41,15 @@ namespace Spider
             Dictionary<int, Dictionary<string, string>> dealDictUrls = SplitUrl(dictUrls);
             Console.WriteLine(dealDictUrls.Keys.Count);
 
-            for (int fun = 0; fun < threadCount; fun++)
+            for (int i = 0; i < threadCount; i++)
             {
-                int index = fun;
+                int index = i;
                 // Buckets exist only for indexes that received URLs, so some thread slots may have
                 // no work.
                 if (!dealDictUrls.ContainsKey(index)) continue;
                 var dictRun = dealDictUrls[index];
                 // The lambda captures index and dictRun, which are copied per iteration, rather
-                // than the loop variable fun.
+                // than the loop variable i.
                 ThreadStart threadStart = () => { Run(dictRun, index); };
                 new Thread(threadStart).Start();
             }
